@@ -84,7 +84,7 @@ namespace Game
 		public IEnumerable<int> GetCreativeValues() => CreativeData.Select(data => Terrain.MakeBlockValue(BlockIndex, 0, data));
 	}
 
-	// The block table Blocks.txt: "contents MaxStacking category [data...]"; the row "*" is every other contents.
+	// The block table Blocks.txt: "contents MaxStacking category [data...]"; the row "*" gives every contents not listed before it.
 	public static class BlocksManager
 	{
 		public static Block[] Blocks = new Block[1024];
@@ -96,7 +96,7 @@ namespace Game
 				.Where(r => r.Length >= 3 && !r[0].StartsWith("#")).ToArray();
 			foreach (string[] row in rows)
 			{
-				foreach (int i in row[0] == "*" ? Enumerable.Range(0, Blocks.Length) : new[] { int.Parse(row[0]) })
+				foreach (int i in row[0] == "*" ? Enumerable.Range(0, Blocks.Length).Where(i => Blocks[i] == null) : new[] { int.Parse(row[0]) })
 				{
 					Blocks[i] = new Block { BlockIndex = i, MaxStacking = int.Parse(row[1]), DefaultCategory = row[2], CreativeData = row.Length > 3 ? row.Skip(3).Select(int.Parse).ToArray() : new[] { 0 } };
 				}
