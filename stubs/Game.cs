@@ -183,9 +183,11 @@ namespace Game
 			{
 				updateable.Update(dt);
 			}
-			foreach (Widget widget in ScreenWidgets().ToList())
+			// Each widget on screen updates once, also one that an update of this frame put there.
+			HashSet<Widget> updated = new HashSet<Widget>();
+			for (List<Widget> widgets; (widgets = ScreenWidgets().Where(updated.Add).ToList()).Count > 0;)
 			{
-				widget.Update();
+				widgets.ForEach(w => w.Update());
 			}
 		}
 	}

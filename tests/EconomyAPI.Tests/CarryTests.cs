@@ -15,7 +15,6 @@ namespace EconomyAPI.Tests
 			Open(Money(20000), Position(1, 2, 3));
 			Click("S");
 			Click("Carry");
-			GameManager.Frame();
 			Assert.Equal("传送点[1]_首次免费", Find<ButtonWidget>("t1").Text);
 			Assert.False(Find<ButtonWidget>("t2").IsEnabled);
 			Click("t1");

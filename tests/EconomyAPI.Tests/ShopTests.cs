@@ -52,7 +52,6 @@ namespace EconomyAPI.Tests
 			Open(Money(500), Level(3) + Position(4, 5, 6));
 			Click("S");
 			Click("Shop");
-			GameManager.Frame();
 			Assert.Equal("请选择物品", Find<LabelWidget>("NumberText").Text);
 			Assert.False(Find<ButtonWidget>("OK").IsEnabled);
 			Assert.False(Find<ButtonWidget>("MinusButton").IsEnabled);
