@@ -25,6 +25,12 @@ namespace EconomyAPI.Tests
 			Assert.Equal("X:50,Y:60,Z:70", Find<LabelWidget>("xyz").Text);
 			Click("t1");
 			Assert.Equal((new Vector3(1, 2, 3), 19000), (Player.ComponentBody.Position, Economy.money));
+			Economy.money = 999;
+			Player.ComponentBody.Position = new Vector3(50, 60, 70);
+			Click("t1");
+			Assert.Equal((new Vector3(50, 60, 70), 999), (Player.ComponentBody.Position, Economy.money));
+			Assert.Contains("Home Failure", Output.ToString());
+			Economy.money = 19000;
 
 			Player.ComponentBody.Position = new Vector3(7, 8, 9);
 			Click("Carry");

@@ -29,6 +29,8 @@ namespace EconomyAPI.Tests
 			Open(Money(100), Slots((6, 2, 10), (9, 7, 5)));
 			Click("S");
 			Assert.Equal(0, Pointer.Drag(9, "SellSlot", 5));
+			Assert.Equal(0, Pointer.Drag(6, "RepairSlot", 1));
+			Assert.Equal(1, Pointer.Drag(9, "GamblingSlot", 1));
 			Assert.False(Find<ButtonWidget>("Sell").IsEnabled);
 			Assert.Equal(10, Pointer.Drag(6, "SellSlot", 10));
 			Click("Sell");

@@ -53,6 +53,10 @@ namespace EconomyAPI.Tests
 			Click("S");
 			Click("Skill");
 			string[] skills = { "SuperSpeed", "SuperRecover", "SuperDefense", "SuperStrength", "SuperBlast", "SuperShock" };
+			Economy.money = 4999;
+			GameManager.Frame();
+			Assert.False(Find<ButtonWidget>("SuperSpeed").IsEnabled);
+			Economy.money = 60000;
 			foreach (string skill in skills)
 			{
 				Buy(skill);
