@@ -173,13 +173,13 @@ namespace EconomyAPI
             {
                 // Enabled only at 1500 or more, so the charge is not checked again here.
                 myUpdate.ConsumeMoney(1500);
-                // Air is set to 2, not 1, and Wetness and Temperature to 10.
+                // Air is set to 2, not 1, Temperature to 10, and Wetness is cleared.
                 this.componentPlayer.ComponentHealth.Air = 2f;
                 this.componentPlayer.ComponentHealth.Health = 1f;
                 this.componentPlayer.ComponentVitalStats.Food = 1f;
                 this.componentPlayer.ComponentVitalStats.Sleep = 1f;
                 this.componentPlayer.ComponentVitalStats.Stamina = 1f;
-                this.componentPlayer.ComponentVitalStats.Wetness = 10f;
+                this.componentPlayer.ComponentVitalStats.Wetness = 0f;
                 this.componentPlayer.ComponentVitalStats.Temperature = 10f;
                 this.componentPlayer.ComponentVitalStats.m_satiation.Clear();
                 this.componentPlayer.ComponentFlu.m_fluDuration = 0f;

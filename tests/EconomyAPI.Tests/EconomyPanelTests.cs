@@ -87,7 +87,7 @@ namespace EconomyAPI.Tests
 		[Fact]
 		public void PaidHealNeeds1500AndRestoresThePlayer()
 		{
-			Open(Money(1499), Values("Health", Value("Health", "float", 0.2)) + Values("VitalStats", Value("Food", "float", 0.1), Value("Sleep", "float", 0.3))
+			Open(Money(1499), Values("Health", Value("Health", "float", 0.2)) + Values("VitalStats", Value("Food", "float", 0.1), Value("Sleep", "float", 0.3), Value("Wetness", "float", 0.5))
 				+ Values("Flu", Value("FluDuration", "float", 60)) + Values("Sickness", Value("SicknessDuration", "float", 90)));
 			Click("H");
 			Assert.Equal(0.2f, Player.ComponentHealth.Health);
@@ -95,7 +95,7 @@ namespace EconomyAPI.Tests
 			Player.ComponentVitalStats.m_satiation[5] = 1f;
 			Click("H");
 			Assert.Equal(0, Economy.money);
-			Assert.Equal((1f, 2f, 1f, 1f, 1f, 10f, 10f), (Player.ComponentHealth.Health, Player.ComponentHealth.Air, Player.ComponentVitalStats.Food,
+			Assert.Equal((1f, 2f, 1f, 1f, 1f, 0f, 10f), (Player.ComponentHealth.Health, Player.ComponentHealth.Air, Player.ComponentVitalStats.Food,
 				Player.ComponentVitalStats.Sleep, Player.ComponentVitalStats.Stamina, Player.ComponentVitalStats.Wetness, Player.ComponentVitalStats.Temperature));
 			Assert.Empty(Player.ComponentVitalStats.m_satiation);
 			Assert.Equal(0f, Player.ComponentFlu.m_fluDuration + Player.ComponentSickness.m_sicknessDuration);
