@@ -137,8 +137,8 @@ namespace EconomyAPI
                 var data = Terrain.ExtractData(value);
                 var value2 = EBlocksManager.GetEBlockData(contents, lg, data);
                 // A nonzero data field on the looked-up entry sends the item down a per-contents
-                // path; otherwise the item comes back with its data reset to 0 and its contents
-                // and light kept.
+                // path, where other contents come back unchanged; otherwise the item comes back
+                // with its data reset to 0 and its contents and light kept.
                 if (value2.data != 0)
                 {
                     // For contents 203 only the low 8 bits of data are kept, and light is written
@@ -152,6 +152,10 @@ namespace EconomyAPI
                     {
                         var val = value & ~16760832;
                         componentMoney.AddSlotItems(componentMoney.RepairSlotIndex, val, 1);
+                    }
+                    else
+                    {
+                        componentMoney.AddSlotItems(componentMoney.RepairSlotIndex, value, 1);
                     }
                 }
                 else

@@ -44,17 +44,28 @@ namespace EconomyAPI.Tests
 		[InlineData(120 | 256 << 14, 120, 25)]
 		[InlineData(203 | 3 << 10 | (1 | 5 << 8) << 14, 203 | 1 << 14, 50)]
 		[InlineData(960 | (1 << 10 | 7) << 14, 960 | 1 << 24, 100)]
+		[InlineData(121 | 4 << 14, 121 | 4 << 14, 30)]
 		public void RepairChargesAndGivesTheItemBackByItsBranch(int damaged, int repaired, int price)
 		{
-			Open(Money(price), Slots((6, damaged, 1)));
-			Click("S");
-			Assert.Equal(1, Pointer.Drag(6, "RepairSlot", 1));
-			Assert.False(Find<ButtonWidget>("Repair").IsEnabled);
-			Economy.money = price + 1;
-			Click("Repair");
-			Assert.Equal(1, Economy.money);
-			Assert.Equal(repaired, Money().GetSlotValue(Money().RepairSlotIndex));
-			Assert.Equal(1, Money().SlotItemCount(Money().RepairSlotIndex));
+			// A price entry with data set for contents that are neither 203 nor above 950.
+			EBlockData entry = new EBlockData(121, 0, 4, 0, 0, 30);
+			EBlocksManager.EBlocksDatas.Add(entry);
+			try
+			{
+				Open(Money(price), Slots((6, damaged, 1)));
+				Click("S");
+				Assert.Equal(1, Pointer.Drag(6, "RepairSlot", 1));
+				Assert.False(Find<ButtonWidget>("Repair").IsEnabled);
+				Economy.money = price + 1;
+				Click("Repair");
+				Assert.Equal(1, Economy.money);
+				Assert.Equal(repaired, Money().GetSlotValue(Money().RepairSlotIndex));
+				Assert.Equal(1, Money().SlotItemCount(Money().RepairSlotIndex));
+			}
+			finally
+			{
+				EBlocksManager.EBlocksDatas.Remove(entry);
+			}
 		}
 
 		[Fact]
