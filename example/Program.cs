@@ -45,8 +45,6 @@ namespace Example
 						{
 							GameManager.Frame();
 						}
-						// Real time passes too, for the mod's work on background tasks (building a house).
-						System.Threading.Thread.Sleep(200);
 						break;
 					case "show":
 						Show();

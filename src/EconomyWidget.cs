@@ -1,5 +1,4 @@
 using System;
-using System.Threading.Tasks;
 using Engine;
 using GameEntitySystem;
 using TemplatesDatabase;
@@ -195,40 +194,36 @@ namespace EconomyAPI
                             }
                             else
                             {
-                                // Money is taken here on the UI thread, before the build starts. A
-                                // failure inside the background task is not caught by this try,
-                                // and the charge stays spent.
-                                this.myUpdate.ConsumeMoney(int.Parse(datas[1]));
-                                // The house file is read and placed off the UI thread. The
-                                // player's position is sampled once, when the task starts.
-                                Task.Run(() =>
+                                // The house file is read and placed here on the game thread,
+                                // inside this try, so a missing file or a malformed line shows the
+                                // error message. The player's position is sampled once, before the
+                                // build, and money is taken only once every cell is placed.
+                                string[] lines = ContentManager.Get<string>("EconomyHouses/" + datas[0]).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                                var pos = componentPlayer.ComponentBody.Position;
+                                var x1 = (int)pos.X;
+                                var y1 = (int)pos.Y;
+                                var z1 = (int)pos.Z;
+                                foreach (var item in lines)
                                 {
-                                    string[] lines = ContentManager.Get<string>("EconomyHouses/" + datas[0]).Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                                    var pos = componentPlayer.ComponentBody.Position;
-                                    var x1 = (int)pos.X;
-                                    var y1 = (int)pos.Y;
-                                    var z1 = (int)pos.Z;
-                                    foreach (var item in lines)
-                                    {
-                                        if (item == null || item.Length <= 0)
-                                            continue;
-                                        // Each line is "dx,dy,dz,value", offset from the player's
-                                        // integer position. Lines with fewer than four fields or
-                                        // non-numeric text throw and end the build at that point.
-                                        load(item.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
-                                    }
-                                    void load(string[] cells)
-                                    {
-                                        var x = x1 + int.Parse(cells[0]);
-                                        // The y offset is lowered by one, so a dy of 0 lands one
-                                        // block below the player's truncated position.
-                                        var y = y1 - 1 + int.Parse(cells[1]);
-                                        var z = z1 + int.Parse(cells[2]);
-                                        var cellValue = int.Parse(cells[3]);
-                                        this.subsystemTerrain.ChangeCell(x, y, z, cellValue);
-                                    }
-                                    this.componentPlayer.ComponentGui.DisplaySmallMessage("购买成功", Color.LightYellow, blinking: true, playNotificationSound: false);
-                                });
+                                    if (item == null || item.Length <= 0)
+                                        continue;
+                                    // Each line is "dx,dy,dz,value", offset from the player's
+                                    // integer position. Lines with fewer than four fields or
+                                    // non-numeric text throw and end the build at that point.
+                                    load(item.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+                                }
+                                void load(string[] cells)
+                                {
+                                    var x = x1 + int.Parse(cells[0]);
+                                    // The y offset is lowered by one, so a dy of 0 lands one
+                                    // block below the player's truncated position.
+                                    var y = y1 - 1 + int.Parse(cells[1]);
+                                    var z = z1 + int.Parse(cells[2]);
+                                    var cellValue = int.Parse(cells[3]);
+                                    this.subsystemTerrain.ChangeCell(x, y, z, cellValue);
+                                }
+                                this.myUpdate.ConsumeMoney(int.Parse(datas[1]));
+                                this.componentPlayer.ComponentGui.DisplaySmallMessage("购买成功", Color.LightYellow, blinking: true, playNotificationSound: false);
                             }
                         }
                         catch (Exception e2)

@@ -1,4 +1,3 @@
-using System.Threading;
 using Engine;
 using Engine.Input;
 using Game;
@@ -68,7 +67,7 @@ namespace EconomyAPI.Tests
 			Pointer.Select(0);
 			Assert.Equal(0, Economy.money);
 			SubsystemTerrain terrain = GameManager.Project.FindSubsystem<SubsystemTerrain>();
-			Assert.True(SpinWait.SpinUntil(() => Output.ToString().Contains("购买成功"), 5000));
+			Assert.Contains("购买成功", Output.ToString());
 			Assert.Equal(8, terrain.Cells.Count);
 			Assert.Equal(2, terrain.Cells[new Point3(10, 63, -3)]);
 			Assert.Equal(3, terrain.Cells[new Point3(11, 64, -2)]);
