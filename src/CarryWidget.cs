@@ -102,8 +102,8 @@ namespace EconomyAPI
             xyz.Text = $"X:{(int)pos.X},Y:{(int)pos.Y},Z:{(int)pos.Z}";
 
             // Waypoint 1 is always enabled while unset so the free first placement works; once
-            // set, teleporting needs 100 to enable but the click still charges 1000.
-            t1.IsEnabled = (myUpdate.v1 ==default(Vector3)) || (myUpdate.money >= 100) && (carry || !(myUpdate.money < 1000));
+            // set, teleporting or moving it needs the 1000 that the click charges.
+            t1.IsEnabled = (myUpdate.v1 ==default(Vector3)) || (myUpdate.money >= 1000) && (carry || !(myUpdate.money < 1000));
             // Waypoint N costs (N-1)*1000 from waypoint 2 up, e.g. waypoint 4 costs 3000 to
             // teleport or to move; example: with 2500 money, waypoints 2 and 3 are enabled, 4 to 6
             // are not.

@@ -28,7 +28,7 @@ namespace EconomyAPI.Tests
 			Player.ComponentBody.Position = new Vector3(50, 60, 70);
 			Click("t1");
 			Assert.Equal((new Vector3(50, 60, 70), 999), (Player.ComponentBody.Position, Economy.money));
-			Assert.Contains("Home Failure", Output.ToString());
+			Assert.False(Find<ButtonWidget>("t1").IsEnabled);
 			Economy.money = 19000;
 
 			Player.ComponentBody.Position = new Vector3(7, 8, 9);
