@@ -8,7 +8,7 @@ namespace EconomyAPI
         public int content;
         public int light;
         public int data;
-        public int monoey;
+        public int money;
         public int sellMoney;
         public int repairMoney;
         public int level;
@@ -19,7 +19,7 @@ namespace EconomyAPI
             this.content = content;
             this.light = light;
             this.data = data;
-            this.monoey = money;
+            this.money = money;
             this.sellMoney = sellMoney;
             this.repairMoney = repairMoney;
             this.level = level;

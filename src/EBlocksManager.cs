@@ -14,7 +14,7 @@ namespace EconomyAPI
 	public static class EBlocksManager
 	{
 		public static bool IsLoad = false;
-		public static readonly EBlockData DeficultEBlockData = new EBlockData(0);
+		public static readonly EBlockData DefaultEBlockData = new EBlockData(0);
 		public static List<EBlockData> EBlocksDatas = new List<EBlockData>();
 		/// <summary>
 		/// Content 0, or any block with no matching entry, gets the default record whose money
@@ -25,7 +25,7 @@ namespace EconomyAPI
 		{
             if (content == 0)
             {
-				return DeficultEBlockData;
+				return DefaultEBlockData;
             }
             foreach(EBlockData eBlockData in EBlocksDatas){
 				if(eBlockData.IsSame(content, light ,data))
@@ -33,7 +33,7 @@ namespace EconomyAPI
 					return eBlockData;
                 }
 			}
-			return DeficultEBlockData;
+			return DefaultEBlockData;
         }
 		public static void InitializeBlockdata()
 		{

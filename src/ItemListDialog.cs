@@ -43,7 +43,7 @@ namespace EconomyAPI
                 var Block = EBlocksManager.GetEBlockData(contents, lg, data);
                 var xml = ContentManager.Get<XElement>("Widgets/RecipaediaItem");
                 ContainerWidget containerWidget = (ContainerWidget)LoadWidget(this, xml, null);
-                var names = $"价格:{Block.monoey}$,出售价{Block.sellMoney}$,购买等级:{Block.level}";
+                var names = $"价格:{Block.money}$,出售价{Block.sellMoney}$,购买等级:{Block.level}";
                 BlockIconWidget blockIconWidget = containerWidget.Children.Find<BlockIconWidget>("RecipaediaItem.Icon");
                 blockIconWidget.Value = value;
                 blockIconWidget.Size = new Vector2(50f, 50f);
@@ -105,7 +105,7 @@ namespace EconomyAPI
                         // Only items with a positive price are listed, and only when the player's
                         // level is strictly above the required level. A player exactly at the
                         // required level does not see the item.
-                        if (Block.monoey > 0 && this.componentPlayer.PlayerData.Level > Block.level)
+                        if (Block.money > 0 && this.componentPlayer.PlayerData.Level > Block.level)
                         {
                             this.listWidget.AddItem(v);
                         }

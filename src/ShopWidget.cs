@@ -78,9 +78,9 @@ namespace EconomyAPI
             PlusButton.IsEnabled = Number.Value < Number.MaxValue;
             // An item counts as sellable only when it has price data and a price above zero.
             // Otherwise no total is shown and OK stays disabled.
-            if (eblock != null&&eblock.monoey>0)
+            if (eblock != null&&eblock.money>0)
             {
-                NumberText.Text = string.Format("{0} 物品 , {1}$", (int)Number.Value,eblock.monoey * (int)Number.Value);
+                NumberText.Text = string.Format("{0} 物品 , {1}$", (int)Number.Value,eblock.money * (int)Number.Value);
             }
             else
             {
@@ -88,7 +88,7 @@ namespace EconomyAPI
             }
             // OK is enabled only when the total price (price times quantity) is no more than the
             // wallet. For example, a price of 20 and a quantity of 5 needs at least 100.
-            okButton.IsEnabled = eblock != null && eblock.monoey > 0 && eblock.monoey * (int)Number.Value <= myUpdate.money;
+            okButton.IsEnabled = eblock != null && eblock.money > 0 && eblock.money * (int)Number.Value <= myUpdate.money;
             if (MinusButton.IsClicked)
             {
                 // Only the upper bound is clamped here; the lower bound relies on MinusButton
@@ -104,7 +104,7 @@ namespace EconomyAPI
             if (this.okButton.IsClicked)
             {
                 this.subsystemPickables.AddPickable(this.BlockID, (int)Number.Value, this.componentPlayer.ComponentBody.Position, Vector3.Zero, null);
-                myUpdate.ConsumeMoney(eblock.monoey * (int)Number.Value);
+                myUpdate.ConsumeMoney(eblock.money * (int)Number.Value);
             }
         }
     }

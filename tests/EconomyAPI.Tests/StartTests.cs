@@ -31,18 +31,18 @@ namespace EconomyAPI.Tests
 		public void PriceTableMatchesByTheRulesOfIsSame()
 		{
 			Open(Money(0));
-			Assert.Equal(10, EBlocksManager.GetEBlockData(2, 7, 9).monoey);
-			Assert.Equal(20, EBlocksManager.GetEBlockData(3, 5, 0).monoey);
-			Assert.Equal(18, EBlocksManager.GetEBlockData(3, 2, 0).monoey);
-			Assert.Equal(30, EBlocksManager.GetEBlockData(5).monoey);
-			Assert.Same(EBlocksManager.DeficultEBlockData, EBlocksManager.GetEBlockData(5, 1, 0));
-			Assert.Equal(200, EBlocksManager.GetEBlockData(203, 0, 1 | 5 << 8).monoey);
-			Assert.Equal(300, EBlocksManager.GetEBlockData(203, 0, 2).monoey);
-			Assert.Equal(500, EBlocksManager.GetEBlockData(960, 0, 1 << 10 | 7).monoey);
-			Assert.Same(EBlocksManager.DeficultEBlockData, EBlocksManager.GetEBlockData(960, 0, 2 << 10));
-			Assert.Same(EBlocksManager.DeficultEBlockData, EBlocksManager.GetEBlockData(7));
-			Assert.Same(EBlocksManager.DeficultEBlockData, EBlocksManager.GetEBlockData(0));
-			Assert.Equal(0, EBlocksManager.DeficultEBlockData.monoey + EBlocksManager.DeficultEBlockData.sellMoney + EBlocksManager.DeficultEBlockData.repairMoney);
+			Assert.Equal(10, EBlocksManager.GetEBlockData(2, 7, 9).money);
+			Assert.Equal(20, EBlocksManager.GetEBlockData(3, 5, 0).money);
+			Assert.Equal(18, EBlocksManager.GetEBlockData(3, 2, 0).money);
+			Assert.Equal(30, EBlocksManager.GetEBlockData(5).money);
+			Assert.Same(EBlocksManager.DefaultEBlockData, EBlocksManager.GetEBlockData(5, 1, 0));
+			Assert.Equal(200, EBlocksManager.GetEBlockData(203, 0, 1 | 5 << 8).money);
+			Assert.Equal(300, EBlocksManager.GetEBlockData(203, 0, 2).money);
+			Assert.Equal(500, EBlocksManager.GetEBlockData(960, 0, 1 << 10 | 7).money);
+			Assert.Same(EBlocksManager.DefaultEBlockData, EBlocksManager.GetEBlockData(960, 0, 2 << 10));
+			Assert.Same(EBlocksManager.DefaultEBlockData, EBlocksManager.GetEBlockData(7));
+			Assert.Same(EBlocksManager.DefaultEBlockData, EBlocksManager.GetEBlockData(0));
+			Assert.Equal(0, EBlocksManager.DefaultEBlockData.money + EBlocksManager.DefaultEBlockData.sellMoney + EBlocksManager.DefaultEBlockData.repairMoney);
 		}
 
 		[Fact]
