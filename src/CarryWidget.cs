@@ -91,40 +91,40 @@ namespace EconomyAPI
             if (carry)
             {
                 Color g = new Color(0, 255, 30);
-                if (myUpdate.v1 != default(Vector3)) { t1.Color = g; }
-                if (myUpdate.v2 != default(Vector3)) { t2.Color = g; }
-                if (myUpdate.v3 != default(Vector3)) { t3.Color = g; }
-                if (myUpdate.v4 != default(Vector3)) { t4.Color = g; }
-                if (myUpdate.v5 != default(Vector3)) { t5.Color = g; }
-                if (myUpdate.v6 != default(Vector3)) { t6.Color = g; }
+                if (myUpdate.Home1 != default(Vector3)) { t1.Color = g; }
+                if (myUpdate.Home2 != default(Vector3)) { t2.Color = g; }
+                if (myUpdate.Home3 != default(Vector3)) { t3.Color = g; }
+                if (myUpdate.Home4 != default(Vector3)) { t4.Color = g; }
+                if (myUpdate.Home5 != default(Vector3)) { t5.Color = g; }
+                if (myUpdate.Home6 != default(Vector3)) { t6.Color = g; }
             }
             Vector3 pos = player.ComponentBody.Position;
             xyz.Text = $"X:{(int)pos.X},Y:{(int)pos.Y},Z:{(int)pos.Z}";
 
             // Waypoint 1 is always enabled while unset so the free first placement works; once
             // set, teleporting or moving it needs the 1000 that the click charges.
-            t1.IsEnabled = (myUpdate.v1 ==default(Vector3)) || (myUpdate.money >= 1000) && (carry || !(myUpdate.money < 1000));
+            t1.IsEnabled = (myUpdate.Home1 ==default(Vector3)) || (myUpdate.money >= 1000) && (carry || !(myUpdate.money < 1000));
             // Waypoint N costs (N-1)*1000 from waypoint 2 up, e.g. waypoint 4 costs 3000 to
             // teleport or to move; example: with 2500 money, waypoints 2 and 3 are enabled, 4 to 6
             // are not.
-            t2.IsEnabled = (!carry && myUpdate.money >= 1000) || (myUpdate.v2 != default(Vector3)) && !(myUpdate.money < 1000);
-            t3.IsEnabled = (!carry && myUpdate.money >= 2000) || (myUpdate.v3 != default(Vector3)) && !(myUpdate.money < 2000);
-            t4.IsEnabled = (!carry && myUpdate.money >= 3000) || (myUpdate.v4 != default(Vector3)) && !(myUpdate.money < 3000);
-            t5.IsEnabled = (!carry && myUpdate.money >= 4000) || (myUpdate.v5 != default(Vector3)) && !(myUpdate.money < 4000);
-            t6.IsEnabled = (!carry && myUpdate.money >= 5000) || (myUpdate.v6 != default(Vector3)) && !(myUpdate.money < 5000);
+            t2.IsEnabled = (!carry && myUpdate.money >= 1000) || (myUpdate.Home2 != default(Vector3)) && !(myUpdate.money < 1000);
+            t3.IsEnabled = (!carry && myUpdate.money >= 2000) || (myUpdate.Home3 != default(Vector3)) && !(myUpdate.money < 2000);
+            t4.IsEnabled = (!carry && myUpdate.money >= 3000) || (myUpdate.Home4 != default(Vector3)) && !(myUpdate.money < 3000);
+            t5.IsEnabled = (!carry && myUpdate.money >= 4000) || (myUpdate.Home5 != default(Vector3)) && !(myUpdate.money < 4000);
+            t6.IsEnabled = (!carry && myUpdate.money >= 5000) || (myUpdate.Home6 != default(Vector3)) && !(myUpdate.money < 5000);
 
 
             // Only rewrites the label while unset; otherwise the "1000$" label set above stands.
-            if (myUpdate.v1 == default(Vector3))
+            if (myUpdate.Home1 == default(Vector3))
             {
                 t1.Text = "传送点[1]_首次免费";
             }
             if (t1.IsClicked)
             {
                 // The first placement of waypoint 1 is free and works in either mode.
-                if(myUpdate.v1 == default(Vector3))
+                if(myUpdate.Home1 == default(Vector3))
                 {
-                    myUpdate.v1 = new Vector3(pos.X,pos.Y,pos.Z);
+                    myUpdate.Home1 = new Vector3(pos.X,pos.Y,pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[1]成功", Color.LightYellow, true, true);
                 }
                 else if(carry)
@@ -133,7 +133,7 @@ namespace EconomyAPI
                     // leaves the player in place with a failure message.
                     if(myUpdate.ConsumeMoney(1000))
                     {
-                        player.ComponentBody.Position = myUpdate.v1;
+                        player.ComponentBody.Position = myUpdate.Home1;
                     }
                     else
                     {
@@ -146,7 +146,7 @@ namespace EconomyAPI
                     // In set mode the return of ConsumeMoney is not checked; the enable rule above
                     // is what keeps a poor player from reaching this branch.
                     myUpdate.ConsumeMoney(1000);
-                    myUpdate.v1 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home1 = new Vector3(pos.X, pos.Y, pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[1]成功", Color.LightYellow, true, true);
                 }
             }
@@ -158,7 +158,7 @@ namespace EconomyAPI
                 {
                     if (myUpdate.ConsumeMoney(1000))
                     {
-                        player.ComponentBody.Position = myUpdate.v2;
+                        player.ComponentBody.Position = myUpdate.Home2;
                     }
                     else
                     {
@@ -168,7 +168,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(1000);
-                    myUpdate.v2 = new Vector3(pos.X,pos.Y,pos.Z);
+                    myUpdate.Home2 = new Vector3(pos.X,pos.Y,pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[2]成功", Color.LightYellow, true, true);
                 }
                 
@@ -179,7 +179,7 @@ namespace EconomyAPI
                 {
                     if (myUpdate.ConsumeMoney(2000))
                     {
-                        player.ComponentBody.Position = myUpdate.v3;
+                        player.ComponentBody.Position = myUpdate.Home3;
                     }
                     else
                     {
@@ -189,7 +189,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(2000);
-                    myUpdate.v3 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home3 = new Vector3(pos.X, pos.Y, pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[3]成功", Color.LightYellow, true, true);
                 }
             }
@@ -200,7 +200,7 @@ namespace EconomyAPI
 
                     if (myUpdate.ConsumeMoney(3000))
                     {
-                        player.ComponentBody.Position = myUpdate.v4;
+                        player.ComponentBody.Position = myUpdate.Home4;
                     }
                     else
                     {
@@ -210,7 +210,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(3000);
-                    myUpdate.v4 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home4 = new Vector3(pos.X, pos.Y, pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[4]成功", Color.LightYellow, true, true);
                 }
 
@@ -221,7 +221,7 @@ namespace EconomyAPI
                 {
                     if (myUpdate.ConsumeMoney(4000))
                     {
-                        player.ComponentBody.Position = myUpdate.v5;
+                        player.ComponentBody.Position = myUpdate.Home5;
                     }
                     else
                     {
@@ -231,7 +231,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(4000);
-                    myUpdate.v5 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home5 = new Vector3(pos.X, pos.Y, pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[5]成功", Color.LightYellow, true, true);
                 }
             }
@@ -242,7 +242,7 @@ namespace EconomyAPI
 
                     if (myUpdate.ConsumeMoney(5000))
                     {
-                        player.ComponentBody.Position = myUpdate.v6;
+                        player.ComponentBody.Position = myUpdate.Home6;
                     }
                     else
                     {
@@ -252,7 +252,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(5000);
-                    myUpdate.v6 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home6 = new Vector3(pos.X, pos.Y, pos.Z);
                     player.ComponentGui.DisplaySmallMessage("设置传送点[6]成功", Color.LightYellow, true, true);
                 }
             }

@@ -16,12 +16,12 @@ namespace EconomyAPI
         public List<Entity> blockEntities = new List<Entity>();
         public List<Entity> Entities = new List<Entity>();
         public int money;
-        public Vector3 v1;
-        public Vector3 v2;
-        public Vector3 v3;
-        public Vector3 v4;
-        public Vector3 v5;
-        public Vector3 v6;
+        public Vector3 Home1;
+        public Vector3 Home2;
+        public Vector3 Home3;
+        public Vector3 Home4;
+        public Vector3 Home5;
+        public Vector3 Home6;
         public int SpeedLevel;
         public int JumpLevel;
         public int RecoverLevel;
@@ -50,12 +50,12 @@ namespace EconomyAPI
             // loading.
             loadGameTime = this.subsystemTime.GameTime;
             money = valuesDictionary.GetValue<int>("Money", 0);
-            v1 = valuesDictionary.GetValue<Vector3>("Home1", Vector3.Zero);
-            v2 = valuesDictionary.GetValue<Vector3>("Home2", Vector3.Zero);
-            v3 = valuesDictionary.GetValue<Vector3>("Home3", Vector3.Zero);
-            v4 = valuesDictionary.GetValue<Vector3>("Home4", Vector3.Zero);
-            v5 = valuesDictionary.GetValue<Vector3>("Home5", Vector3.Zero);
-            v6 = valuesDictionary.GetValue<Vector3>("Home6", Vector3.Zero);
+            Home1 = valuesDictionary.GetValue<Vector3>("Home1", Vector3.Zero);
+            Home2 = valuesDictionary.GetValue<Vector3>("Home2", Vector3.Zero);
+            Home3 = valuesDictionary.GetValue<Vector3>("Home3", Vector3.Zero);
+            Home4 = valuesDictionary.GetValue<Vector3>("Home4", Vector3.Zero);
+            Home5 = valuesDictionary.GetValue<Vector3>("Home5", Vector3.Zero);
+            Home6 = valuesDictionary.GetValue<Vector3>("Home6", Vector3.Zero);
             SpeedLevel = valuesDictionary.GetValue<int>("SpeedLevel", 0);
             JumpLevel = valuesDictionary.GetValue<int>("JumpLevel", 0);
             RecoverLevel = valuesDictionary.GetValue<int>("RecoverLevel", 0);
@@ -71,12 +71,12 @@ namespace EconomyAPI
         public override void Save(ValuesDictionary valuesDictionary)
         {
             valuesDictionary.SetValue("Money", money);
-            valuesDictionary.SetValue("Home1", v1);
-            valuesDictionary.SetValue("Home2", v2);
-            valuesDictionary.SetValue("Home3", v3);
-            valuesDictionary.SetValue("Home4", v4);
-            valuesDictionary.SetValue("Home5", v5);
-            valuesDictionary.SetValue("Home6", v6);
+            valuesDictionary.SetValue("Home1", Home1);
+            valuesDictionary.SetValue("Home2", Home2);
+            valuesDictionary.SetValue("Home3", Home3);
+            valuesDictionary.SetValue("Home4", Home4);
+            valuesDictionary.SetValue("Home5", Home5);
+            valuesDictionary.SetValue("Home6", Home6);
             valuesDictionary.SetValue("SpeedLevel", SpeedLevel);
             valuesDictionary.SetValue("JumpLevel", JumpLevel);
             valuesDictionary.SetValue("RecoverLevel", RecoverLevel);

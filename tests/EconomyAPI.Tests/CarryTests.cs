@@ -17,7 +17,7 @@ namespace EconomyAPI.Tests
 			Assert.Equal("传送点[1]_首次免费", Find<ButtonWidget>("t1").Text);
 			Assert.False(Find<ButtonWidget>("t2").IsEnabled);
 			Click("t1");
-			Assert.Equal((new Vector3(1, 2, 3), 20000), (Economy.v1, Economy.money));
+			Assert.Equal((new Vector3(1, 2, 3), 20000), (Economy.Home1, Economy.money));
 			Player.ComponentBody.Position = new Vector3(50, 60, 70);
 			GameManager.Frame();
 			Assert.Equal(new Color(0, 255, 30), Find<ButtonWidget>("t1").Color);
@@ -35,7 +35,7 @@ namespace EconomyAPI.Tests
 			Click("Carry");
 			Assert.Equal("重设", Find<ButtonWidget>("Carry").Text);
 			Click("t3");
-			Assert.Equal((new Vector3(7, 8, 9), 17000), (Economy.v3, Economy.money));
+			Assert.Equal((new Vector3(7, 8, 9), 17000), (Economy.Home3, Economy.money));
 			Click("Carry");
 			Assert.Equal("传送", Find<ButtonWidget>("Carry").Text);
 			Economy.money = 1999;
@@ -44,7 +44,7 @@ namespace EconomyAPI.Tests
 
 			GameManager.SaveWorld();
 			Reopen();
-			Assert.Equal((new Vector3(1, 2, 3), new Vector3(7, 8, 9)), (Economy.v1, Economy.v3));
+			Assert.Equal((new Vector3(1, 2, 3), new Vector3(7, 8, 9)), (Economy.Home1, Economy.Home3));
 		}
 
 		[Fact]

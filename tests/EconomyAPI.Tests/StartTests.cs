@@ -53,13 +53,13 @@ namespace EconomyAPI.Tests
 			GameManager.SaveWorld();
 			Project project = Reopen();
 			Assert.Equal(1234, Economy.money);
-			Assert.Equal(new Engine.Vector3(1, 2, 3.5f), Economy.v1);
+			Assert.Equal(new Engine.Vector3(1, 2, 3.5f), Economy.Home1);
 			Assert.Equal(2, Economy.SpeedLevel);
 			Assert.Equal(3, project.FindSubsystem<SubsystemSkill>().SuperSpeedLevel);
 
 			project = Open("");
 			Assert.Equal(0, Economy.money + Economy.SpeedLevel + project.FindSubsystem<SubsystemSkill>().SuperSpeedLevel);
-			Assert.Equal(Engine.Vector3.Zero, Economy.v1);
+			Assert.Equal(Engine.Vector3.Zero, Economy.Home1);
 		}
 
 		[Fact]
