@@ -16,7 +16,7 @@ namespace EconomyAPI
 		private float originalJumpSpeed;
 		private float originalWalkSpeed;
 		private float originalAirCapacity;
-		private float originalSwinSpeed;
+		private float originalSwimSpeed;
 		private float originalFireResilience;
 		private float originalFallResilience;
 		private ComponentMiner componentMiner;
@@ -84,7 +84,7 @@ namespace EconomyAPI
 					this.componentHealth.FallResilience = originalFallResilience + myUpdate.DefenseLevel;
 					this.componentMiner.AttackPower = this.originalAttackPower * (1f + myUpdate.AttackLevel * 0.135f);
 					this.componentHealth.AirCapacity = this.originalAirCapacity + myUpdate.WaterLevel * 3;
-					this.componentLocomotion.SwimSpeed = this.originalSwinSpeed + 0.35f * myUpdate.WaterLevel;
+					this.componentLocomotion.SwimSpeed = this.originalSwimSpeed + 0.35f * myUpdate.WaterLevel;
 					this.componentLocomotion.JumpSpeed = this.originalJumpSpeed + 0.25f * myUpdate.JumpLevel;
 					this.componentLocomotion.WalkSpeed = this.originalWalkSpeed + 0.175f * myUpdate.SpeedLevel;
 				}
@@ -95,7 +95,7 @@ namespace EconomyAPI
 					this.componentHealth.FallResilience = originalFallResilience;
 					this.componentMiner.AttackPower = this.originalAttackPower;
 					this.componentHealth.AirCapacity = this.originalAirCapacity;
-					this.componentLocomotion.SwimSpeed = this.originalSwinSpeed;
+					this.componentLocomotion.SwimSpeed = this.originalSwimSpeed;
 					this.componentLocomotion.JumpSpeed = this.originalJumpSpeed;
 					this.componentLocomotion.WalkSpeed = this.originalWalkSpeed;
 				}
@@ -203,18 +203,16 @@ namespace EconomyAPI
 				var v = componentBody.Position;
 				Point3 max = new Point3((int)(v.X + 25 + subsystemSkill.SuperShockLevel), (int)(v.Y + 8 + subsystemSkill.SuperShockLevel), (int)(v.Z + 25 + subsystemSkill.SuperShockLevel));
 				Point3 min = new Point3((int)(v.X - 25 - subsystemSkill.SuperShockLevel), (int)(v.Y - 8 - subsystemSkill.SuperShockLevel), (int)(v.Z - 25 - subsystemSkill.SuperShockLevel));
-				bool res;
 				// The project is found through GameManager rather than base.Project. The lookup
 				// throws if the subsystem is missing.
-				foreach (var pct in GameManager.Project.FindSubsystem<SubsystemCreatureSpawn>(true).Creatures)
+				foreach (var creature in GameManager.Project.FindSubsystem<SubsystemCreatureSpawn>(true).Creatures)
 				{
-					if (!(pct is ComponentPlayer))
+					if (!(creature is ComponentPlayer))
 					{
-						var vi = pct.ComponentBody.Position;
-						res = (vi.X < max.X && vi.Y < max.Y && vi.Z < max.Z && vi.X > min.X && vi.Y > min.Y && vi.Z > min.Z);
-						if (res)
+						var creaturePosition = creature.ComponentBody.Position;
+						if (creaturePosition.X < max.X && creaturePosition.Y < max.Y && creaturePosition.Z < max.Z && creaturePosition.X > min.X && creaturePosition.Y > min.Y && creaturePosition.Z > min.Z)
 						{
-							ComponentMiner.AttackBody(pct.ComponentBody, componentPlayer.ComponentMiner.ComponentCreature, componentPlayer.ComponentBody.Position , vi, subsystemSkill.SuperShockLevel * 3.3f, true);
+							ComponentMiner.AttackBody(creature.ComponentBody, componentPlayer.ComponentMiner.ComponentCreature, componentPlayer.ComponentBody.Position , creaturePosition, subsystemSkill.SuperShockLevel * 3.3f, true);
 						}
 					}
 				}
@@ -241,7 +239,7 @@ namespace EconomyAPI
 			originalJumpSpeed = this.componentLocomotion.JumpSpeed;
 			originalWalkSpeed = this.componentLocomotion.WalkSpeed;
 			originalAirCapacity = this.componentHealth.AirCapacity;
-			originalSwinSpeed = this.componentLocomotion.SwimSpeed;
+			originalSwimSpeed = this.componentLocomotion.SwimSpeed;
 			
 			componentPlayer = base.Entity.FindComponent<ComponentPlayer>();
 			componentLevel = base.Entity.FindComponent<ComponentLevel>();
@@ -331,7 +329,6 @@ namespace EconomyAPI
 
 			valuesDictionary.SetValue<float>("SuperShockCoolTime", SuperShockCoolTime);
 			// Skill timer keys must match those read in Load.
-			base.Save(valuesDictionary, entityToIdMap);
 			base.Save(valuesDictionary, entityToIdMap);
 		}
 	}
