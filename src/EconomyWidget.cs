@@ -132,13 +132,13 @@ namespace EconomyAPI
                 var value = componentMoney.GetSlotValue(componentMoney.RepairSlotIndex);
                 this.componentMoney.RemoveItems(this.componentMoney.RepairSlotIndex);
                 var contents = Terrain.ExtractContents(value);
-                var lg = Terrain.ExtractLight(value);
+                var light = Terrain.ExtractLight(value);
                 var data = Terrain.ExtractData(value);
-                var value2 = EBlocksManager.GetEBlockData(contents, lg, data);
+                var eBlockData = EBlocksManager.GetEBlockData(contents, light, data);
                 // A nonzero data field on the looked-up entry sends the item down a per-contents
                 // path, where other contents come back unchanged; otherwise the item comes back
                 // with its data reset to 0 and its contents and light kept.
-                if (value2.data != 0)
+                if (eBlockData.data != 0)
                 {
                     // For contents 203 only the low 8 bits of data are kept, and light is written
                     // as 0.

@@ -38,12 +38,12 @@ namespace EconomyAPI
                 // for every entry.
                 var value = (int)item;
                 var contents = Terrain.ExtractContents(value);
-                var lg = Terrain.ExtractLight(value);
+                var light = Terrain.ExtractLight(value);
                 var data = Terrain.ExtractData(value);
-                var Block = EBlocksManager.GetEBlockData(contents, lg, data);
+                var eBlockData = EBlocksManager.GetEBlockData(contents, light, data);
                 var xml = ContentManager.Get<XElement>("Widgets/RecipaediaItem");
                 ContainerWidget containerWidget = (ContainerWidget)LoadWidget(this, xml, null);
-                var names = $"价格:{Block.money}$,出售价{Block.sellMoney}$,购买等级:{Block.level}";
+                var names = $"价格:{eBlockData.money}$,出售价{eBlockData.sellMoney}$,购买等级:{eBlockData.level}";
                 BlockIconWidget blockIconWidget = containerWidget.Children.Find<BlockIconWidget>("RecipaediaItem.Icon");
                 blockIconWidget.Value = value;
                 blockIconWidget.Size = new Vector2(50f, 50f);
@@ -99,13 +99,13 @@ namespace EconomyAPI
                     foreach (int v in block.GetCreativeValues())
                     {
                         var contents = Terrain.ExtractContents(v);
-                        var lg = Terrain.ExtractLight(v);
+                        var light = Terrain.ExtractLight(v);
                         var data = Terrain.ExtractData(v);
-                        var Block = EBlocksManager.GetEBlockData(contents, lg, data);
+                        var eBlockData = EBlocksManager.GetEBlockData(contents, light, data);
                         // Only items with a positive price are listed, and only when the player's
                         // level is strictly above the required level. A player exactly at the
                         // required level does not see the item.
-                        if (Block.money > 0 && this.componentPlayer.PlayerData.Level > Block.level)
+                        if (eBlockData.money > 0 && this.componentPlayer.PlayerData.Level > eBlockData.level)
                         {
                             this.listWidget.AddItem(v);
                         }

@@ -47,7 +47,7 @@ namespace EconomyAPI
         /// until the item dialog returns a value, so the price check below looks up block 0 until
         /// then.
         /// </summary>
-        int BlockID = 0;
+        int BlockValue = 0;
 
         public override void Update()
         {
@@ -55,10 +55,10 @@ namespace EconomyAPI
       
             // The packed value is split into contents, light and data because EBlocksManager looks
             // up a price by those three parts, not by the packed value.
-            int itemOre = Terrain.ExtractContents(BlockID);
-            int itemLight = Terrain.ExtractLight(BlockID);
-            int itemData = Terrain.ExtractData(BlockID);
-            var eblock = EBlocksManager.GetEBlockData(itemOre, itemLight, itemData);
+            int itemContents = Terrain.ExtractContents(BlockValue);
+            int itemLight = Terrain.ExtractLight(BlockValue);
+            int itemData = Terrain.ExtractData(BlockValue);
+            var eblock = EBlocksManager.GetEBlockData(itemContents, itemLight, itemData);
             if (cancelButton.IsClicked)
             {
                 componentPlayer.ComponentGui.ModalPanelWidget = null;
@@ -69,7 +69,7 @@ namespace EconomyAPI
                 {
                     if(c!=null)
                     {
-                        BlockID = (int)c;
+                        BlockValue = (int)c;
                         Icon.Value = (int)c;
                     }
                 }, componentPlayer));
@@ -103,7 +103,7 @@ namespace EconomyAPI
             // is computed from the same eblock and slider value that enabled OK.
             if (this.okButton.IsClicked)
             {
-                this.subsystemPickables.AddPickable(this.BlockID, (int)Number.Value, this.componentPlayer.ComponentBody.Position, Vector3.Zero, null);
+                this.subsystemPickables.AddPickable(this.BlockValue, (int)Number.Value, this.componentPlayer.ComponentBody.Position, Vector3.Zero, null);
                 myUpdate.ConsumeMoney(eblock.money * (int)Number.Value);
             }
         }
