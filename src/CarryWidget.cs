@@ -124,7 +124,7 @@ namespace EconomyAPI
                 // The first placement of waypoint 1 is free and works in either mode.
                 if(myUpdate.Home1 == default(Vector3))
                 {
-                    myUpdate.Home1 = new Vector3(pos.X,pos.Y,pos.Z);
+                    myUpdate.Home1 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[1]成功", Color.LightYellow, true, true);
                 }
                 else if(carry)
@@ -146,7 +146,7 @@ namespace EconomyAPI
                     // In set mode the return of ConsumeMoney is not checked; the enable rule above
                     // is what keeps a poor player from reaching this branch.
                     myUpdate.ConsumeMoney(1000);
-                    myUpdate.Home1 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home1 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[1]成功", Color.LightYellow, true, true);
                 }
             }
@@ -168,7 +168,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(1000);
-                    myUpdate.Home2 = new Vector3(pos.X,pos.Y,pos.Z);
+                    myUpdate.Home2 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[2]成功", Color.LightYellow, true, true);
                 }
                 
@@ -189,7 +189,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(2000);
-                    myUpdate.Home3 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home3 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[3]成功", Color.LightYellow, true, true);
                 }
             }
@@ -210,7 +210,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(3000);
-                    myUpdate.Home4 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home4 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[4]成功", Color.LightYellow, true, true);
                 }
 
@@ -231,7 +231,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(4000);
-                    myUpdate.Home5 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home5 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[5]成功", Color.LightYellow, true, true);
                 }
             }
@@ -252,7 +252,7 @@ namespace EconomyAPI
                 else
                 {
                     myUpdate.ConsumeMoney(5000);
-                    myUpdate.Home6 = new Vector3(pos.X, pos.Y, pos.Z);
+                    myUpdate.Home6 = pos;
                     player.ComponentGui.DisplaySmallMessage("设置传送点[6]成功", Color.LightYellow, true, true);
                 }
             }

@@ -93,11 +93,11 @@ namespace EconomyAPI
             {
                 // Only the upper bound is clamped here; the lower bound relies on MinusButton
                 // being disabled at MinValue.
-                Number.Value = MathUtils.Min(Number.Value - 1f, (float)(int)Number.MaxValue);
+                Number.Value = MathUtils.Min(Number.Value - 1f, (int)Number.MaxValue);
             }
             if (PlusButton.IsClicked)
             {
-                Number.Value = MathUtils.Min(Number.Value + 1f, (float)(int)Number.MaxValue);
+                Number.Value = MathUtils.Min(Number.Value + 1f, (int)Number.MaxValue);
             }
             // The items are dropped before the money is taken, both in the same frame. The total
             // is computed from the same eblock and slider value that enabled OK.
