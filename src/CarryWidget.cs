@@ -66,37 +66,37 @@ namespace EconomyAPI
             // cleared loses its green.
             if(carry)
             {
-                Color i = new Color(255, 255, 255);
+                Color color = new Color(255, 255, 255);
                 t1.Text = "传送点[1]_1000$";
-                t1.Color = i;
-                t2.Color = i;
-                t3.Color = i;
-                t4.Color = i;
-                t5.Color = i;
-                t6.Color = i;
+                t1.Color = color;
+                t2.Color = color;
+                t3.Color = color;
+                t4.Color = color;
+                t5.Color = color;
+                t6.Color = color;
             }
             else
             {
-                Color i = new Color(255, 42, 105);
+                Color color = new Color(255, 42, 105);
                 t1.Text = "传送点[1]_1000$";
-                t1.Color = i;
-                t2.Color = i;
-                t3.Color = i;
-                t4.Color = i;
-                t5.Color = i;
-                t6.Color = i;
+                t1.Color = color;
+                t2.Color = color;
+                t3.Color = color;
+                t4.Color = color;
+                t5.Color = color;
+                t6.Color = color;
             }
             // Green marks a set waypoint; a position exactly at the origin counts as unset because
             // default(Vector3) is the unset marker.
             if (carry)
             {
-                Color g = new Color(0, 255, 30);
-                if (myUpdate.Home1 != default(Vector3)) { t1.Color = g; }
-                if (myUpdate.Home2 != default(Vector3)) { t2.Color = g; }
-                if (myUpdate.Home3 != default(Vector3)) { t3.Color = g; }
-                if (myUpdate.Home4 != default(Vector3)) { t4.Color = g; }
-                if (myUpdate.Home5 != default(Vector3)) { t5.Color = g; }
-                if (myUpdate.Home6 != default(Vector3)) { t6.Color = g; }
+                Color green = new Color(0, 255, 30);
+                if (myUpdate.Home1 != default(Vector3)) { t1.Color = green; }
+                if (myUpdate.Home2 != default(Vector3)) { t2.Color = green; }
+                if (myUpdate.Home3 != default(Vector3)) { t3.Color = green; }
+                if (myUpdate.Home4 != default(Vector3)) { t4.Color = green; }
+                if (myUpdate.Home5 != default(Vector3)) { t5.Color = green; }
+                if (myUpdate.Home6 != default(Vector3)) { t6.Color = green; }
             }
             Vector3 pos = player.ComponentBody.Position;
             xyz.Text = $"X:{(int)pos.X},Y:{(int)pos.Y},Z:{(int)pos.Z}";
