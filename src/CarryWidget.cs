@@ -57,7 +57,7 @@ namespace EconomyAPI
                 else
                 {
                     CarryButton.Text = "传送";
-                    CarryButton.Color = new Color(255, 255, 255);
+                    CarryButton.Color = Color.White;
                     carry = true;
                 }
 
@@ -66,7 +66,7 @@ namespace EconomyAPI
             // cleared loses its green.
             if(carry)
             {
-                Color color = new Color(255, 255, 255);
+                Color color = Color.White;
                 t1.Text = "传送点[1]_1000$";
                 t1.Color = color;
                 t2.Color = color;
